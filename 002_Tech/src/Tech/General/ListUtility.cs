@@ -90,6 +90,32 @@ namespace Tech.General
             return source.Skip(Math.Max(0, source.Count() - n));
         }
 
+        public static bool NotAny<T>(this IEnumerable<T> source)
+        {
+            return !source.Any();
+        }
+
+        public static bool NullOrEmpty<T>(this IEnumerable<T> source)
+        {
+            return source == null || !source.Any();
+        }
+
+        /// <summary>
+        /// Joins the items' ToString() with the separator. A null source gives null.
+        /// </summary>
+        public static string JoinString<T>(this IEnumerable<T> source, string separator)
+        {
+            return source == null ? null : string.Join(separator, source);
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+            {
+                action(item);
+            }
+        }
+
         /// <summary>
         /// Creates a derangement of a list. It does so by sorting the list and shuffling as if all items are sorted in it's original state. And then returns
         /// the indices that are arranged in this way.

@@ -36,17 +36,17 @@ namespace Tech.Flow
             _removedIndices.Clear();
             for (var index = 0; index < RealTimes.Count; index++)
             {
-                //Any real times removed during this time need to be accounted for... otherwise we might have chaos occur...
+                RealTimes[index].Update(dt);
+                //Any real times removed during this update need to be accounted for before the next index is checked... otherwise we might have chaos occur...
                 if (_removedIndices.Count > 0)
                 {
                     foreach (var ind in _removedIndices)
                     {
-                        if(ind<index)
+                        if(ind<=index)
                             index--;
                     }
                     _removedIndices.Clear();
                 }
-                RealTimes[index].Update(dt);
             }
         }
 

@@ -324,9 +324,8 @@ namespace Tech.General
 
 		public static string Range(this string text, int startIndex, int endIndex)
 		{
-			// Returns endIndex - startIndex - 1 characters, so Range(0, 4) on "abcdef" gives
-			// "abc".
-			return text.Substring(startIndex, endIndex - startIndex - 1);
+			// endIndex is excluded, so Range(0, 4) on "abcdef" gives "abcd".
+			return text.Substring(startIndex, endIndex - startIndex);
 		}
 	}
 }

@@ -161,8 +161,8 @@ namespace Tools.CommonUniversal
 		}
 
 		/// <summary>
-		/// The current directory is checked first, then each PATH entry split on ';', which is the
-		/// Windows separator.
+		/// The current directory is checked first, then each PATH entry split on the platform's
+		/// separator (';' on Windows, ':' elsewhere).
 		/// </summary>
 		public static string GetFullPath(string fileName)
 		{
@@ -170,7 +170,7 @@ namespace Tools.CommonUniversal
 				return Path.GetFullPath(fileName);
 
 			var values = Environment.GetEnvironmentVariable("PATH");
-			foreach (var path in values.Split(';'))
+			foreach (var path in values.Split(Path.PathSeparator))
 			{
 				var fullPath = Path.Combine(path, fileName);
 				if (System.IO.File.Exists(fullPath))

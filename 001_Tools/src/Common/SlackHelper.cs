@@ -7,12 +7,15 @@ using Tools.CommonUniversal;
 namespace Tools.Common
 {
 	/// <summary>
-	/// Sends chat notifications through a single fixed incoming-webhook address; the channel is
-	/// chosen per message.
+	/// Sends chat notifications through the incoming-webhook address in WebhookUrl; the channel
+	/// is chosen per message.
 	/// </summary>
 	public static class SlackHelper
 	{
-		private const string webhookUrl = "https://hooks.slack.com/services/YOUR_TEAM_ID/YOUR_HOOK_ID/YOUR_WEBHOOK_TOKEN";
+		/// <summary>
+		/// The webhook address that messages are posted to; set it to your own webhook.
+		/// </summary>
+		public static string WebhookUrl { get; set; } = "https://hooks.slack.com/services/YOUR_TEAM_ID/YOUR_HOOK_ID/YOUR_WEBHOOK_TOKEN";
 
 		/// <summary>
 		/// Posts a message to Slack.
@@ -39,7 +42,7 @@ namespace Tools.Common
 		/// </summary>
 		public static void PostMessage (SlackMessage message)
 		{
-			var request = WebRequest.Create (webhookUrl) as HttpWebRequest;
+			var request = WebRequest.Create (WebhookUrl) as HttpWebRequest;
 
 			// WebRequest.Create returns a non-HTTP request type for other URI schemes, which lacks
 			// the members set below.

@@ -132,13 +132,14 @@ namespace Tools.CommonUniversal
 				};
 
 			// Deleting the runner kills the process if it is still running, and marks it as
-			// canceled.
+			// canceled. A runner that deleted itself because both streams ended is not killed,
+			// since its process is exiting on its own and its exit code is wanted.
 			Deleted +=
 				t =>
 				{
 					lock (_lock)
 					{
-						if (!process.HasExited)
+						if (!(_outputDataCompleted && _errorDataCompleted) && !process.HasExited)
 						{
 							process.Kill();
 							_canceled = true;

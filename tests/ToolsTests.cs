@@ -60,7 +60,7 @@ namespace Tests
                 ToolPreferenceValues.QrCodeUsesExternalIp = true;
                 ToolPreferenceValues.IosProjectBuilderLocation = null;
                 Assert.Equal(new[] { "local_file_server_folder|/srv/files", "qr_code_uses_external_ip|True", "ios_project_builder_location|" },
-                    File.ReadAllLines(file).Where(l => !l.StartsWith("count")));
+                    File.ReadAllLines(file));
 
                 File.WriteAllLines(file, new[] { "local_file_server_folder|/mnt/other", "unity_build_folder|/builds", "broken|a|b", "count|12" });
                 Preferences.Load(name);

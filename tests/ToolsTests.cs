@@ -20,10 +20,12 @@ namespace Tests
     {
         private readonly string _temp = Directory.CreateTempSubdirectory("tools-tests-").FullName;
         private readonly string _path = Environment.GetEnvironmentVariable("PATH");
+        private readonly string _webhookUrl = SlackHelper.WebhookUrl;
 
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("PATH", _path);
+            SlackHelper.WebhookUrl = _webhookUrl;
             foreach (var file in Directory.GetFiles(_temp, "*", SearchOption.AllDirectories))
             {
                 File.SetAttributes(file, FileAttributes.Normal);
@@ -219,23 +221,15 @@ namespace Tests
         [Fact]
         public void SlackHelperPostsMessagesToTheWebhook()
         {
-            var webhookUrl = SlackHelper.WebhookUrl;
             using (var receiver = new WebhookReceiver(FreePort()))
             {
-                try
+                SlackHelper.WebhookUrl = receiver.Url;
+                SlackHelper.PostMessage("some text", "#builds");
+                SlackHelper.PostMessage(new SlackMessage
                 {
-                    SlackHelper.WebhookUrl = receiver.Url;
-                    SlackHelper.PostMessage("some text", "#builds");
-                    SlackHelper.PostMessage(new SlackMessage
-                    {
-                        channel = "#art",
-                        attachments = new[] { new SlackMessageAttachment { title = "Shot", text = "new build", image_url = "http://127.0.0.1/shot.png" } }
-                    });
-                }
-                finally
-                {
-                    SlackHelper.WebhookUrl = webhookUrl;
-                }
+                    channel = "#art",
+                    attachments = new[] { new SlackMessageAttachment { title = "Shot", text = "new build", image_url = "http://127.0.0.1/shot.png" } }
+                });
 
                 var text = JObject.Parse(receiver.Received[0]);
                 Assert.Equal("#builds", (string)text["channel"]);
@@ -252,23 +246,15 @@ namespace Tests
         [Fact]
         public void SlackHelperLogsWhatItCannotPost()
         {
-            var webhookUrl = SlackHelper.WebhookUrl;
-            try
-            {
-                SlackHelper.WebhookUrl = "http://127.0.0.1:" + FreePort() + "/";
-                SlackHelper.PostMessage("lost", "#builds");
-                Assert.StartsWith("Warning: couldn't post slack message: ", Log.Messages.Last());
+            SlackHelper.WebhookUrl = "http://127.0.0.1:" + FreePort() + "/";
+            SlackHelper.PostMessage("lost", "#builds");
+            Assert.StartsWith("Warning: couldn't post slack message: ", Log.Messages.Last());
 
-                SlackHelper.WebhookUrl = "file:///tmp/not-a-webhook";
-                SlackHelper.PostMessage("also lost", "#builds");
-                Assert.StartsWith("Warning: Error posting message to slack: ", Log.Messages.Last());
-                Assert.EndsWith("text was: also lost", Log.Messages.Last());
-                Assert.Throws<NullReferenceException>(() => SlackHelper.PostMessage(new SlackMessage { text = "thrown" }));
-            }
-            finally
-            {
-                SlackHelper.WebhookUrl = webhookUrl;
-            }
+            SlackHelper.WebhookUrl = "file:///tmp/not-a-webhook";
+            SlackHelper.PostMessage("also lost", "#builds");
+            Assert.StartsWith("Warning: Error posting message to slack: ", Log.Messages.Last());
+            Assert.EndsWith("text was: also lost", Log.Messages.Last());
+            Assert.Throws<NullReferenceException>(() => SlackHelper.PostMessage(new SlackMessage { text = "thrown" }));
         }
     }
 }

@@ -97,7 +97,7 @@ namespace Tech.General
 
         public static bool NullOrEmpty<T>(this IEnumerable<T> source)
         {
-            return source == null || !source.Any();
+            return source == null || source.NotAny();
         }
 
         /// <summary>

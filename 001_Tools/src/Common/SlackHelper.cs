@@ -64,10 +64,11 @@ namespace Tools.Common
 				}
 
 				// Get the response.
-				var httpResponse = request.GetResponse ();
+				using var httpResponse = request.GetResponse ();
 
 				// The body is read only so it can be logged.
-				string responseText = new System.IO.StreamReader (httpResponse.GetResponseStream ()).ReadToEnd ();
+				using var streamReader = new System.IO.StreamReader (httpResponse.GetResponseStream ());
+				string responseText = streamReader.ReadToEnd ();
 
 				Log.Debug ("Response: " + responseText);
 			}

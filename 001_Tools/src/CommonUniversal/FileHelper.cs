@@ -44,8 +44,9 @@ namespace Tools.CommonUniversal
 				new DirectoryInfo(fullPath).Attributes = FileAttributes.Normal;
 				Directory.Delete(fullPath);
 			}
-			catch (IOException)
+			catch (IOException e)
 			{
+				Log.Error("Could not delete directory: " + fullPath + ", exception: " + e);
 			}
 		}
 

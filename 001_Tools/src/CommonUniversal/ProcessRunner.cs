@@ -8,7 +8,7 @@ namespace Tools.CommonUniversal
 {
 	/// <summary>
 	/// Runs an external process, sends its output to the log and events, and deletes itself once
-	/// both streams end or once it exits without any output.
+	/// both streams end, or once it exits without any output when they are not both redirected.
 	/// </summary>
 	public class ProcessRunner : Transient
 	{
@@ -152,8 +152,9 @@ namespace Tools.CommonUniversal
 				{
 					lock (_lock)
 					{
-						//force deletion of this in case we got no events (like from bad cmd line args)
-						if (!_receivedSomeOutput)
+						//force deletion of this in case we get no events because the streams are not both read;
+						//Exited can come before their lines, and their ends delete a runner that reads them
+						if (!_receivedSomeOutput && !(process.StartInfo.RedirectStandardOutput && process.StartInfo.RedirectStandardError))
 						{
 							Delete();
 						}

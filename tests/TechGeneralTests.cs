@@ -254,6 +254,12 @@ namespace Tests
             Assert.Throws<InvalidOperationException>(() => queue.Peek());
             Assert.Throws<InvalidOperationException>(() => queue.Dequeue());
             Assert.Throws<ArgumentNullException>(() => new Tech.General.PriorityQueue<int, string>(null));
+
+            queue.Enqueue(1, "y");
+            queue.Enqueue(2, values[0]);
+            queue.Enqueue(3, values[0]);
+            queue.Remove(values[0]);
+            Assert.False(queue.Contains(values[0]));
         }
     }
 
@@ -291,6 +297,7 @@ namespace Tests
             Assert.Equal(2, AssemblyUtil.GetStaticPropertiesOf(typeof(Unit), null).Count);
 
             Assert.Equal(new object[] { "Tests.Fixtures.Targeting", "Tests.Fixtures.Units" }, AssemblyUtil.GetChildNamesOf(typeof(Unit), "Tests.Fixtures").OrderBy(n => n));
+            Assert.Empty(AssemblyUtil.GetChildNamesOf(typeof(Unit), "Tests.Fix"));
             Assert.Equal(new object[] { Fixtures.Targeting.TargetingPriority.HighestHealth, Fixtures.Targeting.TargetingPriority.LowestHealth },
                 AssemblyUtil.GetChildObjectsOf(typeof(Unit), "Tests.Fixtures.Targeting", "Health"));
             Assert.Empty(AssemblyUtil.GetChildObjectsOf(typeof(Unit), null));
@@ -322,6 +329,7 @@ namespace Tests
             Assert.Equal("Ann", Cheat.GetValue<string>(tank, "Crew"));
             Assert.Equal(12, Cheat.CallMethod(tank, "Refuel", 3));
             string fired = null;
+            Cheat.FireEvent(tank, "Fired", "boom");
             tank.Subscribe(s => fired = s);
             Cheat.FireEvent(tank, "Fired", "boom");
             Assert.Equal("boom", fired);

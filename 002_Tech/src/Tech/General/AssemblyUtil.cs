@@ -105,7 +105,7 @@ namespace Tech.General
             int dotsTotalFound = lookupType.Split('.').Length;
 
             var results = Assembly.GetAssembly(rootClass).GetTypes()
-                .Where(t => t.FullName.StartsWith(lookupType)).ToList();
+                .Where(t => t.FullName.StartsWith(lookupType + ".")).ToList();
             List<object> retVal = new List<object>();
             foreach (var res in results)
             {

@@ -86,8 +86,12 @@ namespace Tech.General
         {
             for (var i = 0; i < _baseHeap.Count; i++)
             {
+                // The entries moved by a deletion are unchecked, so the search starts over.
                 if (_baseHeap[i].Value == value)
+                {
                     DeleteItem(i);
+                    i = -1;
+                }
             }
         }
 

@@ -117,9 +117,9 @@ namespace Tech.General
             if (type.GetEvent(eventName, flags) != null)
             {
                 // Works only for field-like events, whose backing field has the event's name. With
-                // no subscribers that field is null. Handlers run in subscription order, and one
-                // that throws stops the rest.
-                foreach (Delegate handler in ((Delegate)type.GetField(eventName, flags).GetValue(obj)).GetInvocationList())
+                // no subscribers that field is null and nothing runs. Handlers run in subscription
+                // order, and one that throws stops the rest.
+                foreach (Delegate handler in ((Delegate)type.GetField(eventName, flags).GetValue(obj))?.GetInvocationList() ?? new Delegate[0])
                     handler.Method.Invoke(handler.Target, args);
             }
             else

@@ -263,6 +263,13 @@ namespace Tests
             Step(1);
             Assert.Equal(2, ticks);
             Assert.Equal(20, timer.ElapsedMS);
+
+            var owner = _owner.NewService();
+            timer.Suspend(owner);
+            timer.Delete();
+            owner.Suspend();
+            owner.Resume();
+            Assert.False(timer.Running);
         }
 
         private class Counter : IRealTime

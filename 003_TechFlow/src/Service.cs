@@ -23,7 +23,7 @@ namespace Tech.Flow
         public Service(string name = "service") : base(name)
         {
             State = EServiceState.Running;
-            // Deleting any service stops it, and StopService runs once, since Stop checks Running.
+            // Deleting any service stops it, and StopService runs once, since Stop checks the state.
             this.Deleted += Stop;
         }
         
@@ -34,9 +34,8 @@ namespace Tech.Flow
 
         internal void Stop()
         {
-            // Only a running service stops. A suspended service that is deleted keeps its
-            // Suspended state, and StopService does not run.
-            if (!Running)
+            // Only a running or suspended service stops, so a deleted service is not resumed.
+            if (!Running && State != EServiceState.Suspended)
                 return;
             State = EServiceState.Stopped;
             StopService();

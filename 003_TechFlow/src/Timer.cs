@@ -25,9 +25,8 @@ namespace Tech.Flow
         {
             get
             {
-                // With a zero duration this divides by zero. Infinity clamps to 1, and NaN passes
-                // through unclamped.
-                float pc = (ElapsedSeconds / DurationSeconds);
+                // A zero duration is always complete.
+                float pc = _durationMS > 0 ? (ElapsedSeconds / DurationSeconds) : 1;
                 if (pc < 0)
                     return 0;
                 if (pc > 1)

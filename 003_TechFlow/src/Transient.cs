@@ -65,8 +65,8 @@ namespace Tech.Flow
 			lock (Transients)
 			{
 				Transients.Add(this);
+				_id = _nextId++;
 			}
-			_id = _nextId++;
 		}
 
 		public static Transient DeletedTransient()

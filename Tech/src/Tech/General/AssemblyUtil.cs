@@ -57,7 +57,7 @@ namespace Tech.General
         public static Type ClassParse(Type rootClass, string lookupSubclass)
         {
             // Exact, case-sensitive FullName match. Returns null when nothing matches.
-            var res = Assembly.GetAssembly(rootClass).GetTypes().Where(t => t.FullName.Equals(lookupSubclass)).ToList(); ;
+            var res = Assembly.GetAssembly(rootClass).GetTypes().Where(t => t.FullName.Equals(lookupSubclass)).ToList();
             if (res.Count <= 0)
             {
                 return null;

@@ -19,24 +19,24 @@ namespace Tech.General
                 toData = new ToType();
                 // Runtime types are used, so properties of derived instances take part. Only
                 // public instance properties are considered.
-                PropertyInfo[] myPropInfo = toData.GetType().GetProperties();
-                PropertyInfo[] myPropInfo1 = fromData.GetType().GetProperties();
-                foreach (PropertyInfo info in myPropInfo)
+                PropertyInfo[] toProperties = toData.GetType().GetProperties();
+                PropertyInfo[] fromProperties = fromData.GetType().GetProperties();
+                foreach (PropertyInfo toProperty in toProperties)
                 {
-                    if (info.CanWrite)
+                    if (toProperty.CanWrite)
                     {
-                        foreach (PropertyInfo info1 in myPropInfo1)
+                        foreach (PropertyInfo fromProperty in fromProperties)
                         {
-                            if (info.Name == info1.Name && info.CanWrite)
+                            if (toProperty.Name == fromProperty.Name && toProperty.CanWrite)
                             {
                                 // A string target takes the source value's ToString(), so other
                                 // types convert. Null stays null.
-                                if (info.PropertyType == typeof(string))
+                                if (toProperty.PropertyType == typeof(string))
                                 {
-                                    var temp = info1.GetValue(fromData, null);
-                                    info.SetValue(toData, temp == null ? null : temp.ToString(), null);
+                                    var value = fromProperty.GetValue(fromData, null);
+                                    toProperty.SetValue(toData, value == null ? null : value.ToString(), null);
                                 }
-                                else if (info.PropertyType.IsGenericType && info.PropertyType.GetGenericTypeDefinition() == typeof(List<>))
+                                else if (toProperty.PropertyType.IsGenericType && toProperty.PropertyType.GetGenericTypeDefinition() == typeof(List<>))
                                 {
                                     // do not copy over Lists.
                                 }
@@ -44,7 +44,7 @@ namespace Tech.General
                                 {
                                     // Assigned as is. A source type that does not fit the target
                                     // makes SetValue throw ArgumentException.
-                                    info.SetValue(toData, info1.GetValue(fromData, null), null);
+                                    toProperty.SetValue(toData, fromProperty.GetValue(fromData, null), null);
                                 }
                             }
                         }

@@ -46,10 +46,10 @@ namespace Tech.General
             // [[1,2],[x,y]] gives [1,x],[1,y],[2,x],[2,y]. If any inner list is empty, there are
             // no combinations. An empty outer list throws from First().
             var combos = new List<List<T>>();
-            var copy = allItems.First();
+            var first = allItems.First();
 
             var others = allItems.Skip(1).ToList();
-            foreach (var item in copy)
+            foreach (var item in first)
             {
                 if (allItems.Count() == 1)
                 {
@@ -71,12 +71,12 @@ namespace Tech.General
 
         public static IEnumerable<List<T>> Split<T>(this IEnumerable<T> input, int size)
         {
-            var locations = input.ToList();
+            var items = input.ToList();
             // Chunks keep input order and the last one may be short, e.g. 7 items in size 3 give
             // 3, 3, 1.
-            for (var i = 0; i < locations.Count; i += size)
+            for (var i = 0; i < items.Count; i += size)
             {
-                yield return locations.GetRange(i, Math.Min(size, locations.Count - i));
+                yield return items.GetRange(i, Math.Min(size, items.Count - i));
             }
         }
 

@@ -30,12 +30,12 @@ namespace Tech.General
         public object Clone()
         {
             // Rebuilds by reinsertion, and the new queue holds the same value references.
-            var PQ = new PriorityQueue<TPriority, TValue>(_comparer);
+            var clone = new PriorityQueue<TPriority, TValue>(_comparer);
             for (var i = 0; i < _baseHeap.Count; i++)
             {
-                PQ.Enqueue(_baseHeap[i].Key, _baseHeap[i].Value);
+                clone.Enqueue(_baseHeap[i].Key, _baseHeap[i].Value);
             }
-            return PQ;
+            return clone;
         }
 
         public void Enqueue(TPriority priority, TValue value)

@@ -49,9 +49,9 @@ namespace Tech.General
             // Only the base class chain is walked, so interfaces never match.
             while (type != objectType && type != null)
             {
-                var curentType = type.IsGenericType ?
+                var currentType = type.IsGenericType ?
                     type.GetGenericTypeDefinition() : type;
-                if (baseType == curentType)
+                if (baseType == currentType)
                     return true;
 
                 type = type.BaseType;

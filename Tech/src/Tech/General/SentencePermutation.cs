@@ -68,23 +68,23 @@ namespace Tech.General
                     // Go from beginning
                     for (var k = 1; k <= x; k++)
                     {
-                        var sentencePermutation2 = new SentencePermutation()
+                        var fromBeginning = new SentencePermutation()
                         {
                             Parts = new List<Part>()
                         };
 
-                        var mWords0 = words.Take(k).ToList();
-                        sentencePermutation2.Parts.Add(new Part(mWords0));
+                        var firstWords = words.Take(k).ToList();
+                        fromBeginning.Parts.Add(new Part(firstWords));
 
                         for (var i = 0; i < m; i++)
                         {
                             var mWords = words.Skip(i * n + k).Take(n).ToList();
                             if (!mWords.NullOrEmpty())
                             {
-                                sentencePermutation2.Parts.Add(new Part(mWords));
+                                fromBeginning.Parts.Add(new Part(mWords));
                             }
                         }
-                        parts.Add(sentencePermutation2);
+                        parts.Add(fromBeginning);
                     }
                 }
 
@@ -95,26 +95,26 @@ namespace Tech.General
                     // 6 words, n = 2, i = 1 gives [w1], [w2 w3], [w4 w5], [w6].
                     for (var i = 1; i <= wordCount / n; i++)
                     {
-                        var sentencePermutation3 = new SentencePermutation()
+                        var inBetween = new SentencePermutation()
                         {
                             Parts = new List<Part>()
                         };
-                        var mWords0 = words.Take(i * (n - 1)).ToList();
+                        var firstWords = words.Take(i * (n - 1)).ToList();
                         // For n = 1 this first part is empty and skipped.
-                        if (!mWords0.NullOrEmpty())
+                        if (!firstWords.NullOrEmpty())
                         {
-                            sentencePermutation3.Parts.Add(new Part(mWords0));
+                            inBetween.Parts.Add(new Part(firstWords));
                         }
 
                         for (var j = 0; j < m; j++)
                         {
-                            var mWords = words.Skip(j * n + mWords0.Count).Take(n).ToList();
+                            var mWords = words.Skip(j * n + firstWords.Count).Take(n).ToList();
                             if (!mWords.NullOrEmpty())
                             {
-                                sentencePermutation3.Parts.Add(new Part(mWords));
+                                inBetween.Parts.Add(new Part(mWords));
                             }
                         }
-                        parts.Add(sentencePermutation3);
+                        parts.Add(inBetween);
                     }
                 }
 
@@ -123,24 +123,24 @@ namespace Tech.General
                 {
                     // Skipped for the whole sentence, where cutting from either end gives the same
                     // single part.
-                    var sentencePermutation5 = new SentencePermutation()
+                    var fromEnd = new SentencePermutation()
                     {
                         Parts = new List<Part>()
                     };
 
                     // Cuts groups from the end so the short part comes first. The 5-word, n = 2
                     // case repeats the k = 1 layout.
-                    var temp = words.Reverse().ToList();
+                    var reversedWords = words.Reverse().ToList();
                     for (int i = m - 1; i >= 0; i--)
                     {
-                        var mWords = temp.Skip(i * n).Take(n).Reverse().ToList();
+                        var mWords = reversedWords.Skip(i * n).Take(n).Reverse().ToList();
                         if (!mWords.NullOrEmpty())
                         {
-                            sentencePermutation5.Parts.Add(new Part(mWords));
+                            fromEnd.Parts.Add(new Part(mWords));
                         }
                     }
 
-                    parts.Add(sentencePermutation5);
+                    parts.Add(fromEnd);
                 }
             }
 

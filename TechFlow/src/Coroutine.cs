@@ -78,7 +78,7 @@ namespace Tech.Flow
             {
                 var b = Current.Current as Barrier;
                 b.YieldedOn();
-                ResumeAfter((Transient)b);
+                ResumeAfter(b);
             }
             else if(Current.Current is Transient)
                 ResumeAfter(Current.Current as Transient);

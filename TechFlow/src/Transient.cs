@@ -285,26 +285,26 @@ namespace Tech.Flow
 
 		public IEnumerable<Transient> GetDependantsRecursive()
 		{
-			var L = new List<Transient>();
+			var all = new List<Transient>();
 			// Deeper dependants come before their parent in the list.
 			foreach (var dependant in _dependants)
 			{
-				L.AddRange(dependant.GetDependantsRecursive());
-				L.Add(dependant);
+				all.AddRange(dependant.GetDependantsRecursive());
+				all.Add(dependant);
 			}
-			return L;
+			return all;
 		}
 
 		protected IEnumerable<Transient> GetDependantsRecursive(ref List<string> debug)
 		{
-			var L = new List<Transient>();
+			var all = new List<Transient>();
 			debug.Add(this.ToString());
 			foreach (var dependant in _dependants)
 			{
-				L.AddRange(dependant.GetDependantsRecursive(ref debug));
-				L.Add(dependant);
+				all.AddRange(dependant.GetDependantsRecursive(ref debug));
+				all.Add(dependant);
 			}
-			return L;
+			return all;
 		}
 	}
 }

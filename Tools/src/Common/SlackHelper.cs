@@ -67,7 +67,7 @@ namespace Tools.Common
 				using var httpResponse = request.GetResponse ();
 
 				// The body is read only so it can be logged.
-				using var streamReader = new System.IO.StreamReader (httpResponse.GetResponseStream ());
+				using var streamReader = new StreamReader (httpResponse.GetResponseStream ());
 				string responseText = streamReader.ReadToEnd ();
 
 				Log.Debug ("Response: " + responseText);

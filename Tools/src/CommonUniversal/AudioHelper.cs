@@ -10,7 +10,7 @@ namespace Tools.CommonUniversal
 	public static class AudioHelper
 	{
 		[System.Runtime.InteropServices.DllImport("winmm.dll")]
-		private static extern uint mciSendString(string command, System.Text.StringBuilder returnValue, int returnLength,
+		private static extern uint mciSendString(string command, StringBuilder returnValue, int returnLength,
 			IntPtr winHandle);
 
 		public static Future<int> GetDurationForAudioClip(string path)
@@ -30,7 +30,7 @@ namespace Tools.CommonUniversal
 		public static int GetDuration_Win32(string assetPath)
 		{
 			int length = 0;
-			System.Text.StringBuilder returnData = new StringBuilder(32);
+			StringBuilder returnData = new StringBuilder(32);
 			// Every call reuses the alias "wave", so concurrent calls would share one device.
 			mciSendString(string.Format("open \"{0}\" type waveaudio alias wave", assetPath), null, 0, IntPtr.Zero);
 			mciSendString("status wave length", returnData, returnData.Capacity, IntPtr.Zero);

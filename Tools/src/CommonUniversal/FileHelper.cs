@@ -13,8 +13,6 @@ namespace Tools.CommonUniversal
 		/// </summary>
 		public static void DirectoryDelete(string path)
 		{
-			string fullPath = path;
-
 			if (!Directory.Exists(path))
 				return;
 
@@ -31,7 +29,7 @@ namespace Tools.CommonUniversal
 					p.StartInfo.FileName = "robocopy.exe";
 					// /xj skips junctions so their targets are not entered, /sl treats symbolic
 					// links as links, and /r:1 /w:1 limit retries to one, one second apart.
-					p.StartInfo.Arguments = "\"" + tempEmptyDirectory.FullName + "\" \"" + fullPath + "\" /mir /r:1 /w:1 /np /xj /sl";
+					p.StartInfo.Arguments = "\"" + tempEmptyDirectory.FullName + "\" \"" + path + "\" /mir /r:1 /w:1 /np /xj /sl";
 					p.StartInfo.UseShellExecute = false;
 					p.StartInfo.CreateNoWindow = true;
 					p.Start();
@@ -41,12 +39,12 @@ namespace Tools.CommonUniversal
 				tempEmptyDirectory.Delete();
 				// Clears attributes such as read-only, which would otherwise stop the now-empty
 				// root from being deleted.
-				new DirectoryInfo(fullPath).Attributes = FileAttributes.Normal;
-				Directory.Delete(fullPath);
+				new DirectoryInfo(path).Attributes = FileAttributes.Normal;
+				Directory.Delete(path);
 			}
 			catch (IOException e)
 			{
-				Log.Error("Could not delete directory: " + fullPath + ", exception: " + e);
+				Log.Error("Could not delete directory: " + path + ", exception: " + e);
 			}
 		}
 
@@ -174,7 +172,7 @@ namespace Tools.CommonUniversal
 			foreach (var path in values.Split(Path.PathSeparator))
 			{
 				var fullPath = Path.Combine(path, fileName);
-				if (System.IO.File.Exists(fullPath))
+				if (File.Exists(fullPath))
 					return fullPath;
 			}
 			return null;

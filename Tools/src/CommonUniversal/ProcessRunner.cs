@@ -85,9 +85,8 @@ namespace Tools.CommonUniversal
 		{
 			PrintLogs = true;
 
-			string arguments = additionalArgs;
 			ProcessStartInfo startInfo =
-				new ProcessStartInfo(executable, arguments)
+				new ProcessStartInfo(executable, additionalArgs)
 				{
 					CreateNoWindow = true,
 					UseShellExecute = false,

@@ -26,16 +26,16 @@ namespace Tools.CommonUniversal
 
 		public const string AndroidBuildManifestsKey = "Android/BuildManifests/";
 
-		public const string IOSBuildManifestsUrl = "https://build-bucket.example/iOS/BuildManifests/";
+		public const string IOSBuildManifestsUrl = BaseManifestUrl + IOSBuildManifestsKey;
 
-		public const string AndroidBuildManifestsUrl = "https://build-bucket.example/Android/BuildManifests/";
+		public const string AndroidBuildManifestsUrl = BaseManifestUrl + AndroidBuildManifestsKey;
 
 		private const string BaseManifestUrl = "https://build-bucket.example/";
 
 		/// <summary>
 		/// Same value as IOSBuildManifestsUrl.
 		/// </summary>
-		public const string BuildManifestsUrl = "https://build-bucket.example/iOS/BuildManifests/";
+		public const string BuildManifestsUrl = IOSBuildManifestsUrl;
 
 		public static class RenriVelTeacherPlatform
 		{

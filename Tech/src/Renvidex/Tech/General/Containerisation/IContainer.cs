@@ -10,6 +10,6 @@ namespace Renvidex.Tech.General.Containerisation
     /// </summary>
     public interface IContainer<T> : IContainer
     {
-		T Content { get; set; }
+		new T Content { get; set; }
 	}
 }
